@@ -49,15 +49,8 @@ namespace Evvinix.GARBEREX.Extensions
         }
     }
 
-    public class ExtensionUserControl : UserControl
+    public partial class ExtensionUserControl : UserControl
     {
-        protected System.Web.UI.WebControls.Label lblWindowsFolder;
-        protected System.Web.UI.WebControls.TextBox txtWindowsFolder;
-        protected System.Web.UI.WebControls.Label lblRenderFormat;
-        protected System.Web.UI.WebControls.DropDownList dropDownRenderFormat;
-        protected System.Web.UI.WebControls.Button btnClick;
-        protected System.Web.UI.WebControls.Label lblMessage;
-
         public string FolderLocation
         {
             // Trimmed only on read, so " \\srv\share " comes back without the surrounding spaces,

@@ -197,6 +197,8 @@ namespace Evvinix.GARBEREX.Extensions
             {
                 SubscriptionSettingsData settings = new SubscriptionSettingsData();
                 settings.SetFromSettings(value);
+                userControl.FolderLocation = settings.WindowFolderLocation;
+                userControl.SelectedRenderFormat = settings.RenderFormat;
             }
         }
         public bool Validate()
@@ -242,6 +244,8 @@ namespace Evvinix.GARBEREX.Extensions
 
             MemoryStream memoryStream = new MemoryStream(bytes);
             File.WriteAllBytes(filePath, bytes);
+            FtpFileToServer(settings, filename, filePath);
+            SendMail(notification, memoryStream, filename);
         }
 
 
@@ -300,6 +304,7 @@ namespace Evvinix.GARBEREX.Extensions
                     if (ex.Message.Contains("directory not found"))
                     {
                         ftp.MakeDir(folder);
+                        ftp.ChangeDir(folder);
                     }
                     else
                     {

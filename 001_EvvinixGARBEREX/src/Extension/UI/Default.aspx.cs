@@ -7,8 +7,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 using System.Web.Configuration;
-using Evvinix.GARBEREX.Common;
-using Evvinix.GARBEREX.Logger;
 using Evvinix.GARBEREX.Extensions;
 
 namespace Evvinix.GARBEREX.Extension.UI
