@@ -30,7 +30,7 @@ namespace Evvinix.GARBEREX.Tests
             return extension;
         }
 
-        private Notification Deliver(string reportName, string folder, string renderFormat, string renderExtension)
+        private Notification Deliver(string reportName, string folder, string renderFormat, string renderExtension, bool privileged = false)
         {
             Notification notification = new Notification();
             notification.Report = new Report(reportName, Content);
@@ -40,7 +40,9 @@ namespace Evvinix.GARBEREX.Tests
                 new Setting { Name = "RenderFormat", Value = renderFormat },
                 new Setting { Name = "RenderExtension", Value = renderExtension }
             };
-            Assert.False(Configure().Deliver(notification));
+            FtpDeliveryExtension extension = Configure();
+            extension.IsPrivilegedUser = privileged;
+            Assert.False(extension.Deliver(notification));
             return notification;
         }
 
@@ -88,6 +90,17 @@ namespace Evvinix.GARBEREX.Tests
             string status = Deliver("Stock", Path.Combine(_exportPath, "missing"), "CSV", ".csv").SavedStatus;
             Assert.StartsWith("Error: ", status);
             Assert.Contains("missing", status);
+        }
+
+        [Fact]
+        public void OnlyAPrivilegedUserDeliversOutsideExportPath()
+        {
+            string outside = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            Assert.StartsWith("Error: ", Deliver("Stock", outside, "CSV", ".csv").SavedStatus);
+            Assert.Empty(Directory.GetFiles(outside));
+
+            Assert.Equal("Success", Deliver("Stock", outside, "CSV", ".csv", true).SavedStatus);
+            Assert.Single(Directory.GetFiles(outside));
         }
 
         [Fact]

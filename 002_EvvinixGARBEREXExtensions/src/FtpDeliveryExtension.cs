@@ -231,9 +231,18 @@ namespace Evvinix.GARBEREX.Extensions
             {
                 filePath = System.IO.Path.Combine(_exportPath, filename);
             }
-            else
+            else if (true.Equals(_isPriviligedUser))
             {
                 filePath = System.IO.Path.Combine(settings.WindowFolderLocation, filename);
+            }
+            else
+            {
+                // Other subscribers' folders are kept inside ExportPath
+                filePath = System.IO.Path.GetFullPath(System.IO.Path.Combine(_exportPath, settings.WindowFolderLocation, filename));
+                if (!filePath.StartsWith(System.IO.Path.GetFullPath(_exportPath).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new UnauthorizedAccessException("Folder is outside the export path: " + settings.WindowFolderLocation);
+                }
             }
 
             // rewind the stream

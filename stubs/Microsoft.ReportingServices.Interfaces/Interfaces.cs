@@ -72,6 +72,7 @@ namespace Microsoft.ReportingServices.Interfaces
     {
         string LocalizedName { get; }
         Setting[] ExtensionSettings { get; }
+        bool IsPrivilegedUser { set; }
         void SetConfiguration(string configuration);
         Setting[] ValidateUserData(Setting[] settings);
         bool Deliver(Notification notification);
