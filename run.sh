@@ -24,7 +24,7 @@ build() {
     rm -rf "$OUT/web"
     mkdir -p "$OUT/web/bin"
     cp "$OUT"/reportserver/{Evvinix.GARBEREX,Microsoft.ReportingServices.Interfaces}.dll "$OUT/web/bin/"
-    cp 001_EvvinixGARBEREX/src/Extension/UI/{Default.aspx,ExtensionUserControl.ascx} stubs/ReportManager/Subscription.aspx "$OUT/web/"
+    cp src/Extension/UI/Default.aspx src/Extensions/ExtensionUserControl.ascx stubs/ReportManager/Subscription.aspx "$OUT/web/"
 }
 
 start() {
