@@ -19,9 +19,6 @@ namespace Evvinix.GARBEREX.Extensions
         private Stream _uploadStream;
         private readonly byte[] _buffer = new byte[8192];
 
-        public long BytesTotal { get; private set; }
-        public long FileSize { get; private set; }
-
         public void Connect(string server, short port, string user, string password)
         {
             _serverUri = string.Format("ftp://{0}:{1}/", server, port);
@@ -61,10 +58,8 @@ namespace Evvinix.GARBEREX.Extensions
         public void OpenUpload(string localPath, string remoteName)
         {
             _uploadFile = File.OpenRead(localPath);
-            FileSize = _uploadFile.Length;
-            BytesTotal = 0;
             _uploadRequest = CreateRequest(_currentDir + remoteName, WebRequestMethods.Ftp.UploadFile);
-            _uploadRequest.ContentLength = FileSize;
+            _uploadRequest.ContentLength = _uploadFile.Length;
             _uploadStream = _uploadRequest.GetRequestStream();
         }
 
@@ -75,7 +70,6 @@ namespace Evvinix.GARBEREX.Extensions
             if (count > 0)
             {
                 _uploadStream.Write(_buffer, 0, count);
-                BytesTotal += count;
                 return count;
             }
             _uploadStream.Close();

@@ -21,7 +21,7 @@ namespace Evvinix.GARBEREX.Extensions
         #region Class members
 
         private string _exportPath;
-        private Object _isPriviligedUser;
+        private bool _isPrivilegedUser;
 
         private string _ftpServer;
         private string _ftpUserName;
@@ -65,7 +65,6 @@ namespace Evvinix.GARBEREX.Extensions
 
             try
             {
-                Setting[] s = notification.UserData;
                 SubscriptionSettingsData settings = new SubscriptionSettingsData();
                 settings.SetFromSettings(notification.UserData);
 
@@ -90,7 +89,7 @@ namespace Evvinix.GARBEREX.Extensions
         }
         public bool IsPrivilegedUser
         {
-            set { _isPriviligedUser = value; }
+            set { _isPrivilegedUser = value; }
         }
 
         public IDeliveryReportServerInformation ReportServerInformation
@@ -122,9 +121,7 @@ namespace Evvinix.GARBEREX.Extensions
                 {
                     foreach (XmlNode node in doc.DocumentElement.ChildNodes)
                     {
-                        string nodename;
-                        nodename = node.Name;
-                        switch (nodename)
+                        switch (node.Name)
                         {
                             case "ExportPath":
                                 _exportPath = node.InnerText;
@@ -231,7 +228,7 @@ namespace Evvinix.GARBEREX.Extensions
             {
                 filePath = System.IO.Path.Combine(_exportPath, filename);
             }
-            else if (true.Equals(_isPriviligedUser))
+            else if (_isPrivilegedUser)
             {
                 filePath = System.IO.Path.Combine(settings.WindowFolderLocation, filename);
             }
@@ -283,12 +280,12 @@ namespace Evvinix.GARBEREX.Extensions
             FTP ftp = new FTP();
             try
             {
-                short s = 0;
+                short port = 0;
                 string folder;
 
-                if (short.TryParse(_ftpPort, out s))
+                if (short.TryParse(_ftpPort, out port))
                 {
-                    ftp.Connect(_ftpServer, s, _ftpUserName, _ftpPassword);
+                    ftp.Connect(_ftpServer, port, _ftpUserName, _ftpPassword);
                 }
                 else
                 {
@@ -324,7 +321,6 @@ namespace Evvinix.GARBEREX.Extensions
                 ftp.OpenUpload(filePath, fileName);
                 while (ftp.DoUpload() > 0)
                 {
-                    long percent = ((ftp.BytesTotal * 100) / ftp.FileSize);
                 }
                 ftp.Disconnect();
             }

@@ -15,9 +15,9 @@ namespace Evvinix.GARBEREX.Extension.UI
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            ExtensionUserControl plainExtensionUserControl = (ExtensionUserControl)Page.LoadControl("ExtensionUserControl.ascx");
-            plainExtensionUserControl.ID = "extensionControl";
-            this.plcUserControl.Controls.Add(plainExtensionUserControl);
+            ExtensionUserControl extensionUserControl = (ExtensionUserControl)Page.LoadControl("ExtensionUserControl.ascx");
+            extensionUserControl.ID = "extensionControl";
+            this.plcUserControl.Controls.Add(extensionUserControl);
         }
     }
 }
