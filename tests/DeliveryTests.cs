@@ -1,5 +1,5 @@
-// Jobs 3 and 4 through FtpDeliveryExtension as the report server calls it, against the FTP and SMTP
-// servers that ./run.sh starts.
+// Deliveries to a folder, an FTP server and a mailbox through FtpDeliveryExtension as the report
+// server calls it, against the FTP and SMTP servers that ./run.sh starts.
 using System;
 using System.IO;
 using System.Linq;

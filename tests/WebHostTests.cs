@@ -1,4 +1,5 @@
-// Jobs 1 and 2 through the running web host that ./run.sh starts.
+// The settings control's preview page and the report manager's subscription page, through the
+// running web host that ./run.sh starts.
 using System;
 using System.Collections.Generic;
 using System.Net;
